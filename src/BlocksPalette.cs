@@ -83,7 +83,7 @@ namespace DorneVik
             {
                 var toolboxAttrs = tbe.Attributes().ToDictionary(a => a.Name.LocalName, a => (object)a.Value);
 
-                ToolboxSettings ts = new ToolboxSettings(useDisplayIfNoCaption: useDisplayIfNoCaption);
+                ToolboxSettings ts = new ToolboxSettings(useDisplayName: useDisplayIfNoCaption);
                 var toolboxSettings = ts.InitProperties(toolboxAttrs);
                 if (!string.IsNullOrWhiteSpace(toolboxSettings.Caption))
                 {
@@ -100,7 +100,7 @@ namespace DorneVik
                 {
                     var toolboxItemAttrs = tbie.Attributes().ToDictionary(a => a.Name.LocalName, a => (object)a.Value);
 
-                    ToolboxItemSettings tis = new(toolboxSettings, prefix: prefix, useDisplayIfNoCaption: useDisplayIfNoCaption);
+                    ToolboxItemSettings tis = new(toolboxSettings, blockPrefix: prefix, useDisplayName: useDisplayIfNoCaption);
                     tis.InitProperties(toolboxItemAttrs);
 
                     var tbieChildren = tbie.Elements();

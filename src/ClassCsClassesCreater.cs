@@ -168,7 +168,7 @@ public class ClassCsClassesCreater
             {
                 // Points at the shared In or Out constant, whose keys the loop above has already
                 // collected.
-                classBuilder.AppendLine($"public const string {at(in konVal.Key)} = ConnectionsConstants.{(konVal.Value.IsInConnector ? "In." : "Out.")+at(in konVal.Key)};");
+                classBuilder.AppendLine($"public const string {at(konVal.Key)} = ConnectionsConstants.{(konVal.Value.IsInConnector ? "In." : "Out.")+at(konVal.Key)};");
             }
 
             if (internalInfo.ConnectorsSettings.Values.Any(c => c.IsInConnector))
@@ -190,7 +190,7 @@ public class ClassCsClassesCreater
                 outSb.AppendLine().AppendLine("{");
                 foreach (var valName in internalInfo.ConnectorsSettings.Values.Where(c => c.IsOutConnector))
                 {
-                    outSb.AppendLine($"public const string {at(in valName.Name)} = {className}.{at(in valName.Name)};");
+                    outSb.AppendLine($"public const string {at(valName.Name)} = {className}.{at(valName.Name)};");
                 }
 
                 outSb.AppendLine("}");

@@ -30,9 +30,9 @@ namespace Helpers
                 {
                     // Every running BinarySerializerFw process is killed first, including ones
                     // started by other callers, so two concurrent calls can terminate each other.
-                    Helpers.Helper.KillProcesses(proc => proc.ProcessName == "BinarySerializerFw");
+                    ClassHelper.KillProcesses(proc => proc.ProcessName == "BinarySerializerFw");
 
-                    var fltPath = Path.Combine(FileHelper.ExeFolder, "binarySerializerFw", "BinarySerializerFw.exe");
+                    var fltPath = Path.Combine(ClassFileHelper.ExeFolder, "binarySerializerFw", "BinarySerializerFw.exe");
                     var startInfo = new ProcessStartInfo(fltPath)
                     {
                         WindowStyle = ProcessWindowStyle.Hidden,

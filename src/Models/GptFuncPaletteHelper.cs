@@ -25,8 +25,8 @@ public static class GptFuncPaletteHelper {
                     if (!itemsFilter(derivedItem)) { continue; }
                     // A derived block must name its base; the assertion runs before the palette
                     // lookup on DerivedFrom.
-                    Expression<Func<bool>> exprAssert = () => derivedItem.DerivedFrom is not null;
-                    Should.True(ref exprAssert);
+                    Expression<Func<bool>> exprAssert = () => derivedItem.DerivedFrom != null;
+                    ClassShould.True(ref exprAssert);
                     ToolboxItemSettings item = blocksPalette[derivedItem.DerivedFrom!];
                     TChatGPTFunction gptFun = createGptFun(item, derivedItem);
                     functions.Add(gptFun);

@@ -1,0 +1,6 @@
+namespace Helpers;
+
+public static class ClassMyGuid
+{
+    public static Guid NewGuid() => Guid.NewGuid();
+}
