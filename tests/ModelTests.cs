@@ -19,7 +19,7 @@ public class ModelTests
         return (property.Type, property.Value);
     }
 
-    private static object Deserialized(string base64)
+    internal static object Deserialized(string base64)
     {
 #pragma warning disable SYSLIB0011
         return new BinaryFormatter().Deserialize(new MemoryStream(Convert.FromBase64String(base64)));

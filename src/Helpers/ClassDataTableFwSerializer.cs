@@ -69,8 +69,8 @@ namespace Helpers
                     process.BeginErrorReadLine();
                 }
                 // If the limit passes first, reading ExitCode below throws because the process has
-                // not exited.
-                process.WaitForExit(waitForExitMillisecs);
+                // not exited. After an exit, WaitForExit() waits for the redirected streams to end.
+                if (process.WaitForExit(waitForExitMillisecs)) process.WaitForExit();
 
                 string errorsSbString = errorsSb.ToString();
                 // Any standard-error text fails the call, even with exit code zero. The whitespace

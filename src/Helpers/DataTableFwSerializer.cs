@@ -60,9 +60,9 @@ namespace Helpers
                         // block the child while we wait.
                         if (startInfo.RedirectStandardOutput) p.BeginOutputReadLine();
                         if (startInfo.RedirectStandardError) p.BeginErrorReadLine();
-                        // The return value is ignored, so on timeout execution continues, and
-                        // reading ExitCode on a still-running process throws.
-                        p.WaitForExit(waitForExitMillisecs);
+                        // On timeout execution continues, and reading ExitCode on a still-running
+                        // process throws. After an exit, WaitForExit() waits for the streams to end.
+                        if (p.WaitForExit(waitForExitMillisecs)) p.WaitForExit();
 
                         string error = errorsSb.ToString();
                         if (!string.IsNullOrWhiteSpace(error))
