@@ -132,16 +132,14 @@ namespace DorneVik
                     string codeContainerName = "\"Code\": \"";
 
                     string codeForJson = JsonConvert.SerializeObject(
-                        value: new CodeContainer(code),
+                        value: new CodeContainer(code.Replace("\t", "  ")),
                         formatting: Formatting.Indented);
                     // The code is run through a JSON serializer to escape it, then the text
                     // between "Code": " and the closing quote is cut out. For example, code a"b
-                    // becomes a\"b. Tabs, escaped as \t, become two spaces.
+                    // becomes a\"b. Tabs become two spaces before the escaping.
                     codeForJson = codeForJson[(codeForJson.IndexOf(codeContainerName) + codeContainerName.Length)..].Trim()
                         .TrimEnd('}')
-                        .TrimEnd()
-                        .TrimEnd('"')
-                        .Replace("\\t", "  ")
+                        .TrimEnd()[..^1]
                         .Replace("'@&'", @"'@&amp;'");
                     // The result starts and ends with a literal backslash-n, not a real newline
                     // character.

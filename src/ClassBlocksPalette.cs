@@ -189,11 +189,12 @@ namespace DorneVik
           string s1 = $"\"Code\": \"";
           // Serializing through a record gives JSON string escaping of quotes, backslashes and
           // line breaks without hand-written rules.
-          var s2 = JsonConvert.SerializeObject(new CodeContainer(code1), Formatting.Indented);
-          // Takes the JSON-escaped text after the "Code" key and strips the trailing quote, brace
-          // and whitespace, so the stored code stays on one line with escaped newlines. Tabs
-          // become two spaces, and a bare '@&' is turned into '@&amp;'.
-          var s3 = s2[(s2.IndexOf(s1) + s1.Length)..].Trim().TrimEnd('}').TrimEnd().TrimEnd('"').Replace("\\t", "  ").Replace("'@&'", "'@&amp;'");
+          // Tabs become two spaces before the escaping, so an escaped backslash is left whole.
+          var s2 = JsonConvert.SerializeObject(new CodeContainer(code1.Replace("\t", "  ")), Formatting.Indented);
+          // Takes the JSON-escaped text after the "Code" key and strips the brace, whitespace and
+          // the one closing quote, so the stored code stays on one line with escaped newlines. A
+          // bare '@&' is turned into '@&amp;'.
+          var s3 = s2[(s2.IndexOf(s1) + s1.Length)..].Trim().TrimEnd('}').TrimEnd()[..^1].Replace("'@&'", "'@&amp;'");
           // The code is wrapped in literal backslash-n sequences, not real line breaks, so the
           // value keeps to one line.
           typeof(ToolboxItemSettings).GetProperty(nameof(ToolboxItemSettings.Code))!.SetValue(toolboxItemSetings, $"\\n{s3}\\n");

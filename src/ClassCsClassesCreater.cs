@@ -121,9 +121,13 @@ public class ClassCsClassesCreater
 
     public static bool HasProperty(in string internalName, in string propertyName)
     {
-       // Looks in the compiled PropertiesConstants, not the palette. propertyName must be the
-       // generated constant name, including any "_" suffix. A missing nested type gives false.
-       var t = typeof(PropertiesConstants).GetNestedType(internalName.toCsName());
+       // Looks in the compiled constants, not the palette: the BlocksConstants field that holds
+       // internalName is named like the block's class (prefix and display name included).
+       // propertyName must be the generated constant name, including any "_" suffix. A missing
+       // block gives false.
+       string name = internalName;
+       var className = typeof(BlocksConstants).GetFields().FirstOrDefault(f => name.Equals(f.GetRawConstantValue()))?.Name;
+       var t = className is null ? null : typeof(PropertiesConstants).GetNestedType(className);
        return t != null && t.GetField(propertyName ,System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.DeclaredOnly) != null;
     }
 
@@ -177,7 +181,7 @@ public class ClassCsClassesCreater
                 inSb.AppendLine().AppendLine("{");
                 foreach (var valName in internalInfo.ConnectorsSettings.Values.Where(c => c.IsInConnector))
                 {
-                    inSb.AppendLine($"public const string {valName.Name.toCsName()} = {className}.{valName.Name.toCsName()};");
+                    inSb.AppendLine($"public const string {at(valName.Name)} = {className}.{at(valName.Name)};");
                 }
 
                 inSb.AppendLine("}");
@@ -205,7 +209,7 @@ public class ClassCsClassesCreater
         builder.AppendLine("{");
         var inSection =
             string.Join(Environment.NewLine,
-                inConnectionsList.Select(c => $"public const string {c.toCsName()} = \"{c}\";"));
+                inConnectionsList.Select(c => $"public const string {at(in c)} = \"{c}\";"));
         builder.AppendLine(inSection);
         builder.AppendLine("}").AppendLine();
         builder.AppendLine("public static class Out");
@@ -225,9 +229,9 @@ public class ClassCsClassesCreater
    
     internal static string at(in string s)
     {
-        // "Out" becomes "Out_" because C# forbids a member named like its enclosing class Out or a
-        // nested class Out beside it.
-        return s == "Out" ? "Out_" : s.toCsName();
+        // "In" and "Out" become "In_" and "Out_" because C# forbids a member named like its
+        // enclosing class or a nested class beside it.
+        return s is "In" or "Out" ? s + "_" : s.toCsName();
     }
 
     public static string getClassName(in ToolboxItemSettings item)

@@ -15,11 +15,13 @@ namespace DorneVik;
 public class CsClassesCreater(BlocksPalette blocksPalette) {
     /// <summary>
     /// Checks, by reflection over the generated PropertiesConstants type, whether the nested block
-    /// class (named by toCsName of the internal name) declares a public static field with that
-    /// name.
+    /// class (named like the BlocksConstants field that holds the internal name) declares a public
+    /// static field with that name.
     /// </summary>
     public static bool HasProperty(in string internalName, in string propertyName) 
-        => typeof(PropertiesConstants).GetNestedType(internalName.toCsName()) is { } blockType
+        => internalName is var name
+           && typeof(BlocksConstants).GetFields().FirstOrDefault(f => name.Equals(f.GetRawConstantValue())) is { } blockField
+           && typeof(PropertiesConstants).GetNestedType(blockField.Name) is { } blockType
            && blockType.GetField(propertyName, BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly) is not null;
     
     // ----------------------------------------------------------------------------------------
@@ -182,7 +184,7 @@ public class CsClassesCreater(BlocksPalette blocksPalette) {
                 inConnectorClassSb.AppendLine().AppendLine("{");
                 foreach (ConnectorSettings connector in itemSettings.ConnectorsSettings.Values.Where(c => c.IsInConnector)) {
                     countInConnectorsInCurrentBlock++;
-                    inConnectorClassSb.AppendLine($@"public const string {connector.Name.toCsName()} = {connectorClassName}.{connector.Name.toCsName()};");
+                    inConnectorClassSb.AppendLine($@"public const string {at(connector.Name)} = {connectorClassName}.{at(connector.Name)};");
                 }
                 inConnectorClassSb.AppendLine("}");
                 connectorClassSb.Append(inConnectorClassSb);
@@ -208,7 +210,7 @@ public class CsClassesCreater(BlocksPalette blocksPalette) {
 
         resultSb.AppendLine("public static class In");
         resultSb.AppendLine("{");
-        string inConnectorsText = string.Join(Environment.NewLine, allInConnectorsList.Select(c => $@"public const string {c.toCsName()} = ""{c}"";"));
+        string inConnectorsText = string.Join(Environment.NewLine, allInConnectorsList.Select(c => $@"public const string {at(in c)} = ""{c}"";"));
         resultSb.AppendLine(inConnectorsText);
         resultSb.AppendLine("}").AppendLine();
 
@@ -227,10 +229,10 @@ public class CsClassesCreater(BlocksPalette blocksPalette) {
     }
 
     /// <summary>
-    /// A connector named "Out" becomes "Out_", since a member named Out inside a class that also
-    /// declares a nested class Out would not compile.
+    /// A connector named "In" or "Out" becomes "In_" or "Out_", since a member named like its
+    /// enclosing class, or like a nested class beside it, would not compile.
     /// </summary>
-    internal static string at(in string s) => s == "Out" ? "Out_" : s.toCsName();
+    internal static string at(in string s) => s is "In" or "Out" ? s + "_" : s.toCsName();
 
     /// <summary>
     /// Class name is the block prefix followed by the display or internal name as a C# identifier;

@@ -90,6 +90,7 @@ public class DiagramTests
         Assert.Equal(("InOut", "Anything"), Names(point.To(end.ID, "Next", "Anything")));
         Assert.Equal(("Next", "Input"), Names(DesignerItem.CreateBlank().To(DesignerItem.CreateBlank(), "x", "y")));
         Assert.Equal(("Yes", "Input"), Names(end.From(read.ID, "Yes", "Input")));
+        Assert.Equal(("Next", "InOut"), Names(point.From(read.ID, "Next", "Input")));
         Assert.Equal((point.ID, end.ID), (point.To(end.ID, "", "").SourceID, end.From(point.ID, "", "Input").SinkID));
 
         Assert.Throws<InvalidOperationException>(() => read.To(end, "Input", "Input"));

@@ -27,6 +27,8 @@ public class GeneratorTests
         Assert.False(ClassCsClassesCreater.HasProperty("Missing", "Path"));
         Assert.True(CsClassesCreater.HasProperty("SaveFile", "Append"));
         Assert.False(CsClassesCreater.HasProperty("Start", "Path"));
+        Assert.True(ClassCsClassesCreater.HasProperty("TextUpper", "Text"));
+        Assert.True(CsClassesCreater.HasProperty("TextJoin", "Separator"));
     }
 
     [Fact]
@@ -43,12 +45,19 @@ public class GeneratorTests
     }
 
     [Fact]
-    public void ConnectorNamedOutIsRenamed()
+    public void ConnectorsNamedInAndOutAreRenamed()
     {
-        string folder = WriteBlock(NewFolder(), "Go", "", """<core:ConnectorSettings Name="Out" MaxOutConnections="1" />""");
-        string connections = new ClassCsClassesCreater(new ClassBlocksPalette(folder)).CreateConnectionsClasses();
-        Assert.Contains("public const string Out_ = \"Out\";", connections);
-        Assert.Contains("public const string Out_ = Go.Out_;", connections);
+        string folder = WriteBlock(NewFolder(), "Go", "",
+            """<core:ConnectorSettings Name="In" MaxInConnections="1" /><core:ConnectorSettings Name="Out" MaxOutConnections="1" />""");
+        foreach (string connections in new[] { new ClassCsClassesCreater(new ClassBlocksPalette(folder)).CreateConnectionsClasses(),
+                     new CsClassesCreater(new BlocksPalette(folder)).CreateConnectionsClasses() })
+        {
+            Assert.Contains("public const string Out_ = \"Out\";", connections);
+            Assert.Contains("public const string Out_ = Go.Out_;", connections);
+            Assert.Contains("public const string In_ = \"In\";", connections);
+            Assert.Contains("public const string In_ = ConnectionsConstants.In.In_;", connections);
+            Assert.Contains("public const string In_ = Go.In_;", connections);
+        }
     }
 
     private static readonly string[] ShippedFunctions =

@@ -30,6 +30,15 @@ public class PaletteTests
     }
 
     [Fact]
+    public void CodeKeepsBackslashesAndTheLastQuote()
+    {
+        string file = Path.Combine(WriteBlock(NewFolder(), "Tab", "", ""), "Test.xaml");
+        File.WriteAllText(file, File.ReadAllText(file).Replace("<x:String />", "<x:String>a\\tb\t\"c\"</x:String>"));
+        Assert.Equal(@"\na\\tb  \""c\""\n", new ClassBlocksPalette(file)["Tab"].Code);
+        Assert.Equal(@"\na\\tb  \""c\""\n", new BlocksPalette(Path.GetDirectoryName(file)!)["Tab"].Code);
+    }
+
+    [Fact]
     public void EachLookupIsAClone()
     {
         var first = Palette["ReadFile"];

@@ -51,7 +51,7 @@ namespace Helpers
                     processStartInfo.ArgumentList.Add(Encoding);
                 }
 
-                var process = new Process();
+                using var process = new Process();
                 StringBuilder outputSb = new StringBuilder();
                 process.OutputDataReceived += (sender, e) => outputSb.AppendLine(e.Data);
 
@@ -68,9 +68,14 @@ namespace Helpers
                 {
                     process.BeginErrorReadLine();
                 }
-                // If the limit passes first, reading ExitCode below throws because the process has
-                // not exited. After an exit, WaitForExit() waits for the redirected streams to end.
-                if (process.WaitForExit(waitForExitMillisecs)) process.WaitForExit();
+                // If the limit passes first, the process is killed and the call fails. After an
+                // exit, WaitForExit() waits for the redirected streams to end.
+                if (!process.WaitForExit(waitForExitMillisecs))
+                {
+                    process.Kill(true);
+                    throw new TimeoutException($"The process ({processStartInfo.FileName}) did not exit within {waitForExitMillisecs} ms");
+                }
+                process.WaitForExit();
 
                 string errorsSbString = errorsSb.ToString();
                 // Any standard-error text fails the call, even with exit code zero. The whitespace

@@ -60,9 +60,14 @@ namespace Helpers
                         // block the child while we wait.
                         if (startInfo.RedirectStandardOutput) p.BeginOutputReadLine();
                         if (startInfo.RedirectStandardError) p.BeginErrorReadLine();
-                        // On timeout execution continues, and reading ExitCode on a still-running
-                        // process throws. After an exit, WaitForExit() waits for the streams to end.
-                        if (p.WaitForExit(waitForExitMillisecs)) p.WaitForExit();
+                        // On timeout the process is killed and the call fails. After an exit,
+                        // WaitForExit() waits for the streams to end.
+                        if (!p.WaitForExit(waitForExitMillisecs))
+                        {
+                            p.Kill(true);
+                            throw new TimeoutException($"The process ({startInfo.FileName}) did not exit within {waitForExitMillisecs} ms");
+                        }
+                        p.WaitForExit();
 
                         string error = errorsSb.ToString();
                         if (!string.IsNullOrWhiteSpace(error))

@@ -120,6 +120,7 @@ public class DesignerItem : IXmlable
     }
     public Connection From(in Guid sourceItemId, string outConnectorName, string inConnectorName)
     {
+        if (Content?.InternalName == "PointConnector") inConnectorName = "InOut";
         var inConnectorValueName = Content is null ?
             "Input"
             : Content.ConnectorsSettings.Single(kv => kv.Key == inConnectorName && kv.Value.IsInConnector).Value.Name;

@@ -71,7 +71,7 @@ public class GptFuncArgument
             }
             else if (parts.Length == 1)
             {
-                FuncArgName = prop.ProtoName;
+                FuncArgName = parts[0].Trim();
             }
             else
             {
