@@ -36,17 +36,14 @@ public class ClassTagBuilder(string tagName)
 
     /// <summary>
     /// A tag named after the object's type, with one attribute for each public property that is
-    /// marked with <see cref="TheAttribute"/>, on the property or on the record parameter of the
-    /// same name. Values are written in the invariant culture.
+    /// marked with <see cref="TheAttribute"/>. Values are written in the invariant culture.
     /// </summary>
     public static ClassTagBuilder CreateFor(object obj)
     {
         Type type = obj.GetType();
         var builder = new ClassTagBuilder(type.Name);
-        var parameters = type.GetConstructors().SelectMany(c => c.GetParameters()).ToList();
         var markedProperties = type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-            .Select(p => (Property: p, Mark: p.GetCustomAttribute<TheAttribute>()
-                ?? parameters.FirstOrDefault(a => a.Name == p.Name)?.GetCustomAttribute<TheAttribute>()))
+            .Select(p => (Property: p, Mark: p.GetCustomAttribute<TheAttribute>()))
             .Where(x => x.Mark is not null)
             .OrderBy(x => x.Mark!.Order);
         foreach (var (property, mark) in markedProperties)

@@ -5,7 +5,7 @@ namespace Helpers;
 /// encoder type is the value's encoder; a null member is left out unless includeInSerialization is
 /// set; attributes are written by order, ties in declaration order.
 /// </summary>
-[AttributeUsage(AttributeTargets.Property | AttributeTargets.Parameter)]
+[AttributeUsage(AttributeTargets.Property)]
 public class TheAttribute : Attribute
 {
     public TheAttribute(Type? encoder = null, bool includeInSerialization = false)

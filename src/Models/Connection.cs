@@ -13,13 +13,13 @@ namespace DorneVik.Models
   /// ClassTagBuilder and passes the render mode through unchanged.
   /// </summary>
   public record Connection(
-     [TagAttribute(null)] Guid SourceID,
-     [TagAttribute(null)] Guid SinkID,
-     [TagAttribute(null)] string SourceConnectorName,
-     [TagAttribute(null)] string SinkConnectorName,
-     [TagAttribute(null)] string SourceArrowSymbol,
-     [TagAttribute(null)] string SinkArrowSymbol,
-     [TagAttribute(null)] int zIndex
+     [property: TagAttribute(null)] Guid SourceID,
+     [property: TagAttribute(null)] Guid SinkID,
+     [property: TagAttribute(null)] string SourceConnectorName,
+     [property: TagAttribute(null)] string SinkConnectorName,
+     [property: TagAttribute(null)] string SourceArrowSymbol,
+     [property: TagAttribute(null)] string SinkArrowSymbol,
+     [property: TagAttribute(null)] int zIndex
   ) : IXmlable
   {
     public string ToXml(TagRenderMode renderMode = TagRenderMode.Default)

@@ -2,9 +2,9 @@ using Helpers;
 
 namespace DorneVik.Models;
 
-public record ConnectorSettings([TheAttribute]string? Name = null, [TheAttribute]string? Orientation = null
-    , [TheAttribute]string? RelativePosition = null, [TheAttribute]int MaxInConnections = 0
-    , [TheAttribute]int MaxOutConnections = 0, [TheAttribute]string? Caption = null,  [TheAttribute]string? Color = null) : IXmlable
+public record ConnectorSettings([property: TheAttribute]string? Name = null, [property: TheAttribute]string? Orientation = null
+    , [property: TheAttribute]string? RelativePosition = null, [property: TheAttribute]int MaxInConnections = 0
+    , [property: TheAttribute]int MaxOutConnections = 0, [property: TheAttribute]string? Caption = null,  [property: TheAttribute]string? Color = null) : IXmlable
 {
     /// <summary>
     /// A connector serves a direction only when its limit is above zero; the default 0 means

@@ -14,11 +14,11 @@ using Newtonsoft.Json;
 namespace DorneVik.Models
 {
   public record DiagramProperty(
-     [TheAttribute(null, int.MaxValue)] string Name,
-     [TheAttribute(null, int.MaxValue)] string Type,
-     [TheAttribute(null, int.MaxValue)] bool IsGlobal,
-     [TheAttribute(null, int.MaxValue)] string DefaultValue,
-     [TheAttribute(null, int.MaxValue)] string Value,
+     [property: TheAttribute(null, int.MaxValue)] string Name,
+     [property: TheAttribute(null, int.MaxValue)] string Type,
+     [property: TheAttribute(null, int.MaxValue)] bool IsGlobal,
+     [property: TheAttribute(null, int.MaxValue)] string DefaultValue,
+     [property: TheAttribute(null, int.MaxValue)] string Value,
      ParamDirectionEm Direction = ParamDirectionEm.Unknown) : IXmlable
   {
     public record TypeInfo

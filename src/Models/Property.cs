@@ -2,9 +2,9 @@ using Helpers;
 
 namespace DorneVik.Models;
 
-public record Property([TheAttribute]string? Name = null,[TheAttribute]string? Tooltip = null,[TheAttribute]string? CatalogName = null, [TheAttribute]string? Type = null,
-    [TheAttribute]string? DefaultValue = null, [TheAttribute]string? ValueType = null, [TheAttribute]string? Caption = null,
-    [TheAttribute]string? ProtoName = null, [TheAttribute]bool? Visible = null, [TheAttribute]string? EnumVariants = null) : IXmlable
+public record Property([property: TheAttribute]string? Name = null,[property: TheAttribute]string? Tooltip = null,[property: TheAttribute]string? CatalogName = null, [property: TheAttribute]string? Type = null,
+    [property: TheAttribute]string? DefaultValue = null, [property: TheAttribute]string? ValueType = null, [property: TheAttribute]string? Caption = null,
+    [property: TheAttribute]string? ProtoName = null, [property: TheAttribute]bool? Visible = null, [property: TheAttribute]string? EnumVariants = null) : IXmlable
 {
     /// <summary>
     /// Unlike the positional members, Value can change after construction and is still written out
