@@ -33,8 +33,8 @@ public class ClassCsClassesCreater
         builder.AppendLine().AppendLine("{");
         var customValues = BlocksPalette.AllKeys.Select(k => BlocksPalette[k]);
         var groupedByToolbox = customValues.GroupBy(i => i.ToolboxSettings.Name);
-        // ToolboxSettings records compare by value, with the dictionary member compared by
-        // reference, so Distinct merges only equal settings. Two unequal settings with the same
+        // ToolboxSettings records compare by value, the dictionary member by its entries, so
+        // Distinct merges only equal settings. Two unequal settings with the same
         // Name, or a null Name, make ToDictionary throw.
         var toolboxSettingsLookup = customValues.Select(i => i.ToolboxSettings).Distinct().ToDictionary(x=>x.Name,x=>x);
         // Both loops below enumerate this ordered query, so the Groups class and the nested group

@@ -32,6 +32,16 @@ public class GeneratorTests
     }
 
     [Fact]
+    public void GroupSettingsCompareTheirBlocksByValue()
+    {
+        ToolboxItemSettings end = Palette["End"], start = Palette["Start"];
+        ToolboxSettings Group(params ToolboxItemSettings[] blocks) => new("Key", "Basic",
+            ToolboxItemSettingsDic: new(blocks.ToDictionary(b => b.InternalName!)));
+        Assert.Single(new[] { Group(end), Group(end) }.Distinct());
+        Assert.Equal(2, new[] { Group(end), Group(start) }.Distinct().Count());
+    }
+
+    [Fact]
     public void PropertyNamedLikeABlockAndConnectorOfNoDirection()
     {
         string folder = WriteBlock(NewFolder(), "Timer",
