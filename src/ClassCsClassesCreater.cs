@@ -135,12 +135,12 @@ public class ClassCsClassesCreater
     {
         var builder = new StringBuilder("public static class ConnectionsConstants");
         builder.AppendLine().AppendLine("{");
-        var keys = BlocksPalette.AllKeys.Select(k => BlocksPalette[k]).OrderBy(i => i.InternalName);
+        var values = BlocksPalette.AllKeys.Select(k => BlocksPalette[k]).OrderBy(i => i.InternalName);
 
         var inConnectionsList = new List<string>();
         var outConnectionsList = new List<string>();
         var csClassSb = new StringBuilder();
-        foreach (var internalInfo in keys)
+        foreach (var internalInfo in values)
         {
             foreach (var pair in internalInfo.ConnectorsSettings)
             {
@@ -168,20 +168,20 @@ public class ClassCsClassesCreater
             
             var classBuilder = new StringBuilder("public static class " + className);
             classBuilder.AppendLine().AppendLine("{");
-            foreach (var konVal in internalInfo.ConnectorsSettings)
+            foreach (var pair in internalInfo.ConnectorsSettings)
             {
                 // Points at the shared In or Out constant, whose keys the loop above has already
                 // collected.
-                classBuilder.AppendLine($"public const string {at(konVal.Key)} = ConnectionsConstants.{(konVal.Value.IsInConnector ? "In." : "Out.")+at(konVal.Key)};");
+                classBuilder.AppendLine($"public const string {getConnectorName(pair.Key)} = ConnectionsConstants.{(pair.Value.IsInConnector ? "In." : "Out.")+getConnectorName(pair.Key)};");
             }
 
             if (internalInfo.ConnectorsSettings.Values.Any(c => c.IsInConnector))
             {
                 var inSb = new StringBuilder("public static class In");
                 inSb.AppendLine().AppendLine("{");
-                foreach (var valName in internalInfo.ConnectorsSettings.Values.Where(c => c.IsInConnector))
+                foreach (var connector in internalInfo.ConnectorsSettings.Values.Where(c => c.IsInConnector))
                 {
-                    inSb.AppendLine($"public const string {at(valName.Name)} = {className}.{at(valName.Name)};");
+                    inSb.AppendLine($"public const string {getConnectorName(connector.Name)} = {className}.{getConnectorName(connector.Name)};");
                 }
 
                 inSb.AppendLine("}");
@@ -192,9 +192,9 @@ public class ClassCsClassesCreater
             {
                 var outSb = new StringBuilder("public static class Out");
                 outSb.AppendLine().AppendLine("{");
-                foreach (var valName in internalInfo.ConnectorsSettings.Values.Where(c => c.IsOutConnector))
+                foreach (var connector in internalInfo.ConnectorsSettings.Values.Where(c => c.IsOutConnector))
                 {
-                    outSb.AppendLine($"public const string {at(valName.Name)} = {className}.{at(valName.Name)};");
+                    outSb.AppendLine($"public const string {getConnectorName(connector.Name)} = {className}.{getConnectorName(connector.Name)};");
                 }
 
                 outSb.AppendLine("}");
@@ -209,7 +209,7 @@ public class ClassCsClassesCreater
         builder.AppendLine("{");
         var inSection =
             string.Join(Environment.NewLine,
-                inConnectionsList.Select(c => $"public const string {at(in c)} = \"{c}\";"));
+                inConnectionsList.Select(c => $"public const string {getConnectorName(in c)} = \"{c}\";"));
         builder.AppendLine(inSection);
         builder.AppendLine("}").AppendLine();
         builder.AppendLine("public static class Out");
@@ -217,7 +217,7 @@ public class ClassCsClassesCreater
 
         var outSection =
             string.Join(Environment.NewLine,
-                outConnectionsList.Select(c => $"public const string {at(in c)} = \"{c}\";"));
+                outConnectionsList.Select(c => $"public const string {getConnectorName(in c)} = \"{c}\";"));
         builder.AppendLine(outSection);
         builder.AppendLine("}").AppendLine();
         builder.Append(csClassSb);
@@ -227,7 +227,7 @@ public class ClassCsClassesCreater
     }
 
    
-    internal static string at(in string s)
+    internal static string getConnectorName(in string s)
     {
         // "In" and "Out" become "In_" and "Out_" because C# forbids a member named like its
         // enclosing class or a nested class beside it.

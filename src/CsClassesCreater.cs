@@ -172,7 +172,7 @@ public class CsClassesCreater(BlocksPalette blocksPalette) {
                 string key = c.Key;
                 // Uses the dictionary key here but connector.Name in the In/Out classes below; the
                 // generated references resolve only if the two match.
-                connectorClassSb.AppendLine($@"public const string {at(in key)} = ConnectionsConstants.{(c.Value.IsInConnector ? "In." : "Out.") + at(in key)};");
+                connectorClassSb.AppendLine($@"public const string {getConnectorName(in key)} = ConnectionsConstants.{(c.Value.IsInConnector ? "In." : "Out.") + getConnectorName(in key)};");
             }
 
             // The two counters are incremented but not read afterwards.
@@ -184,7 +184,7 @@ public class CsClassesCreater(BlocksPalette blocksPalette) {
                 inConnectorClassSb.AppendLine().AppendLine("{");
                 foreach (ConnectorSettings connector in itemSettings.ConnectorsSettings.Values.Where(c => c.IsInConnector)) {
                     countInConnectorsInCurrentBlock++;
-                    inConnectorClassSb.AppendLine($@"public const string {at(connector.Name)} = {connectorClassName}.{at(connector.Name)};");
+                    inConnectorClassSb.AppendLine($@"public const string {getConnectorName(connector.Name)} = {connectorClassName}.{getConnectorName(connector.Name)};");
                 }
                 inConnectorClassSb.AppendLine("}");
                 connectorClassSb.Append(inConnectorClassSb);
@@ -197,7 +197,7 @@ public class CsClassesCreater(BlocksPalette blocksPalette) {
                 foreach (ConnectorSettings connector in itemSettings.ConnectorsSettings.Values.Where(c => c.IsOutConnector)) {
                     countOutConnectorsInCurrentBlock++;
                     string name = connector.Name;
-                    outConnectorClassSb.AppendLine($@"public const string {at(in name)} = {connectorClassName}.{at(in name)};");
+                    outConnectorClassSb.AppendLine($@"public const string {getConnectorName(in name)} = {connectorClassName}.{getConnectorName(in name)};");
                 }
                 outConnectorClassSb.AppendLine("}");
                 connectorClassSb.Append(outConnectorClassSb);
@@ -210,13 +210,13 @@ public class CsClassesCreater(BlocksPalette blocksPalette) {
 
         resultSb.AppendLine("public static class In");
         resultSb.AppendLine("{");
-        string inConnectorsText = string.Join(Environment.NewLine, allInConnectorsList.Select(c => $@"public const string {at(in c)} = ""{c}"";"));
+        string inConnectorsText = string.Join(Environment.NewLine, allInConnectorsList.Select(c => $@"public const string {getConnectorName(in c)} = ""{c}"";"));
         resultSb.AppendLine(inConnectorsText);
         resultSb.AppendLine("}").AppendLine();
 
         resultSb.AppendLine("public static class Out");
         resultSb.AppendLine("{");
-        string outConnectorsText = string.Join(Environment.NewLine, allOutConnectorsList.Select(c => $@"public const string {at(in c)} = ""{c}"";"));
+        string outConnectorsText = string.Join(Environment.NewLine, allOutConnectorsList.Select(c => $@"public const string {getConnectorName(in c)} = ""{c}"";"));
         resultSb.AppendLine(outConnectorsText);
         resultSb.AppendLine("}").AppendLine();
         
@@ -232,7 +232,7 @@ public class CsClassesCreater(BlocksPalette blocksPalette) {
     /// A connector named "In" or "Out" becomes "In_" or "Out_", since a member named like its
     /// enclosing class, or like a nested class beside it, would not compile.
     /// </summary>
-    internal static string at(in string s) => s is "In" or "Out" ? s + "_" : s.toCsName();
+    internal static string getConnectorName(in string s) => s is "In" or "Out" ? s + "_" : s.toCsName();
 
     /// <summary>
     /// Class name is the block prefix followed by the display or internal name as a C# identifier;
