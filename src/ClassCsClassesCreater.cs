@@ -24,7 +24,7 @@ public class ClassCsClassesCreater
     {
         // Caption is used only when useDisplayName is set and Caption is not blank. Otherwise the
         // toolbox name is kept. Either way the result goes through toCsName.
-        return $"{(toolboxSettings.useDisplayName ? string.IsNullOrWhiteSpace(toolboxSettings.Caption) ? originalGroupName : toolboxSettings.Caption : originalGroupName).toCsName()}";
+        return (toolboxSettings.useDisplayName ? string.IsNullOrWhiteSpace(toolboxSettings.Caption) ? originalGroupName : toolboxSettings.Caption : originalGroupName).toCsName();
     }
 
     public string CreateBlocksClasses()
@@ -75,8 +75,7 @@ public class ClassCsClassesCreater
             builder.AppendLine($"public const string {t.blockPrefix}{constName} = \"{t.InternalName}\";");
         }
         builder.AppendLine("}");
-        var finalSb = builder.ToString();
-        return finalSb;
+        return builder.ToString();
     }
 
     public string CreatePropertiesClasses()
@@ -115,8 +114,7 @@ public class ClassCsClassesCreater
         constValuesList.ForEach(p => resultSb.AppendLine(p).AppendLine());
         resultSb.Append(csClassSb);
         resultSb.AppendLine("}");
-        var finalSb = resultSb.ToString();
-        return finalSb;
+        return resultSb.ToString();
     }
 
     public static bool HasProperty(in string internalName, in string propertyName)
@@ -222,8 +220,7 @@ public class ClassCsClassesCreater
         builder.AppendLine("}").AppendLine();
         builder.Append(csClassSb);
         builder.AppendLine("}");
-        var finalSb = builder.ToString();
-        return finalSb;
+        return builder.ToString();
     }
 
    

@@ -90,9 +90,7 @@ public class CsClassesCreater(BlocksPalette blocksPalette) {
 
         resultSb.AppendLine("}");
 
-        string? resultStr = resultSb.ToString();
-        
-        return resultStr;
+        return resultSb.ToString();
     }
 
     public string CreatePropertiesClasses() {
@@ -132,8 +130,7 @@ public class CsClassesCreater(BlocksPalette blocksPalette) {
         resultSb.Append(propertiesSb);
         resultSb.AppendLine("}");
         
-        string resultText = resultSb.ToString();
-        return resultText;
+        return resultSb.ToString();
     }
 
     public string CreateConnectionsClasses() {
@@ -169,35 +166,28 @@ public class CsClassesCreater(BlocksPalette blocksPalette) {
             connectorClassSb.AppendLine().AppendLine("{");
 
             foreach (KeyValuePair<string,ConnectorSettings> c in itemSettings.ConnectorsSettings) {
-                string key = c.Key;
                 // Uses the dictionary key here but connector.Name in the In/Out classes below; the
                 // generated references resolve only if the two match.
-                connectorClassSb.AppendLine($@"public const string {getConnectorName(in key)} = ConnectionsConstants.{(c.Value.IsInConnector ? "In." : "Out.") + getConnectorName(in key)};");
+                connectorClassSb.AppendLine($@"public const string {getConnectorName(c.Key)} = ConnectionsConstants.{(c.Value.IsInConnector ? "In." : "Out.") + getConnectorName(c.Key)};");
             }
 
-            // The two counters are incremented but not read afterwards.
-            int countInConnectorsInCurrentBlock = 0;
             // The nested In and Out classes are emitted only when the block has at least one
             // connector of that kind, so empty classes never appear.
             if (itemSettings.ConnectorsSettings.Values.Any(c => c.IsInConnector)) { // --- In:
                 StringBuilder inConnectorClassSb = new("public static class In");
                 inConnectorClassSb.AppendLine().AppendLine("{");
                 foreach (ConnectorSettings connector in itemSettings.ConnectorsSettings.Values.Where(c => c.IsInConnector)) {
-                    countInConnectorsInCurrentBlock++;
                     inConnectorClassSb.AppendLine($@"public const string {getConnectorName(connector.Name)} = {connectorClassName}.{getConnectorName(connector.Name)};");
                 }
                 inConnectorClassSb.AppendLine("}");
                 connectorClassSb.Append(inConnectorClassSb);
             }
 
-            int countOutConnectorsInCurrentBlock = 0;
             if (itemSettings.ConnectorsSettings.Values.Any(c => c.IsOutConnector)) { // --- Out:
                 StringBuilder outConnectorClassSb = new("public static class Out");
                 outConnectorClassSb.AppendLine().AppendLine("{");
                 foreach (ConnectorSettings connector in itemSettings.ConnectorsSettings.Values.Where(c => c.IsOutConnector)) {
-                    countOutConnectorsInCurrentBlock++;
-                    string name = connector.Name;
-                    outConnectorClassSb.AppendLine($@"public const string {getConnectorName(in name)} = {connectorClassName}.{getConnectorName(in name)};");
+                    outConnectorClassSb.AppendLine($@"public const string {getConnectorName(connector.Name)} = {connectorClassName}.{getConnectorName(connector.Name)};");
                 }
                 outConnectorClassSb.AppendLine("}");
                 connectorClassSb.Append(outConnectorClassSb);
@@ -224,8 +214,7 @@ public class CsClassesCreater(BlocksPalette blocksPalette) {
         
         resultSb.AppendLine("}");
 
-        string resultText = resultSb.ToString();
-        return resultText;
+        return resultSb.ToString();
     }
 
     /// <summary>
