@@ -62,8 +62,7 @@ namespace DorneVik
             // Keys are InternalName across all files, so the same InternalName appearing twice,
             // even in different files, makes ToDictionary throw and the whole palette fails to
             // load.
-            var dic = new ReadOnlyDictionary<string, ToolboxItemSettings>(list.ToDictionary(x => x.InternalName, x => x));
-            return dic;
+            return new ReadOnlyDictionary<string, ToolboxItemSettings>(list.ToDictionary(x => x.InternalName, x => x));
         }
 
         static readonly Regex validPrefixRegex = new(@"^[a-z_]+[a-z0-9_]*$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
@@ -125,10 +124,6 @@ namespace DorneVik
                         .SetValue(tis, new ReadOnlyDictionary<string, ConnectorSettings>(toolboxItemConnectorsDic));
 
                     var code = tbieChildren.Single(x => x.Name.LocalName == "ToolboxItemSettings.Code").Value.Trim();
-                    // This value is never used afterwards.
-                    string xml = XmlHelper.ToXmlString(tbie.ToString())
-                                                                       .Replace("core:", "")
-                                                                       .Replace("\n", "").Replace("\r", "");
                     string codeContainerName = "\"Code\": \"";
 
                     string codeForJson = JsonConvert.SerializeObject(

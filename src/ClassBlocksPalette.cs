@@ -17,7 +17,7 @@ namespace DorneVik
     private ReadOnlyDictionary<string, ToolboxItemSettings> Init(in string toolboxXamlFileOrFolder)
     {
       List<ToolboxItemSettings> toolboxItemSettingsList = new List<ToolboxItemSettings>();
-      IEnumerable<string> toolboxFiles = null!;
+      IEnumerable<string> toolboxFiles;
 
       if (File.Exists(toolboxXamlFileOrFolder))
       {
@@ -49,9 +49,7 @@ namespace DorneVik
 
       // Keys are InternalName across all loaded files, so the same name in two files or groups
       // throws here. Nothing is built until the first access through the Lazy.
-      ReadOnlyDictionary<string, ToolboxItemSettings> _ToolboxItemSettingsDic = new(toolboxItemSettingsList.ToDictionary(x => x.InternalName));
-
-      return _ToolboxItemSettingsDic;
+      return new(toolboxItemSettingsList.ToDictionary(x => x.InternalName));
     }
 
     private readonly Lazy<ReadOnlyDictionary<string, ToolboxItemSettings>> ToolboxItemSettingsDic = null!;
@@ -147,8 +145,7 @@ namespace DorneVik
         {
           dic = xToolboxItemSettings.Attributes().ToDictionary(a => a.Name.LocalName, a => (object)a.Value);
           // The items capture the group after the MyBlocks rename.
-          var _toolboxSetings = toolboxSettings;
-          var toolboxItemSetings = new ToolboxItemSettings(_toolboxSetings, null, null, 0, 0, null, null, null, null, true, null, null, null, null, null, null, null, null, null, null, null, null, prefix, useDisplayName);
+          var toolboxItemSetings = new ToolboxItemSettings(toolboxSettings, null, null, 0, 0, null, null, null, null, true, null, null, null, null, null, null, null, null, null, null, null, null, prefix, useDisplayName);
           toolboxItemSetings.InitProperties(ref dic);
 
           var toolboxItemSettingsChildrenXList = xToolboxItemSettings.Elements();
@@ -181,23 +178,22 @@ namespace DorneVik
           // <p:ToolboxItemSettings.Code>
           // 	<x:String xml:space="preserve">&lt;... /&gt;</x:String>
           // </p:ToolboxItemSettings.Code>
-          string code1 = toolboxItemSettingsChildrenXList.Single(x => x.Name.LocalName == "ToolboxItemSettings.Code")!.Value.Trim(); // Extract code string.
-          string code2 = xToolboxItemSettings.ToString().ToXmlString().Replace("core:", "").Replace("\n", "").Replace("\r", ""); // Convert to XML code string...
+          string code = toolboxItemSettingsChildrenXList.Single(x => x.Name.LocalName == "ToolboxItemSettings.Code")!.Value.Trim(); // Extract code string.
 
           // The code value must always be on one line!
           // Older files may contain the '@&' entry, which is a special case and is escaped to '@&amp;'.
-          string s1 = $"\"Code\": \"";
+          string codeKey = "\"Code\": \"";
           // Serializing through a record gives JSON string escaping of quotes, backslashes and
           // line breaks without hand-written rules.
           // Tabs become two spaces before the escaping, so an escaped backslash is left whole.
-          var s2 = JsonConvert.SerializeObject(new CodeContainer(code1.Replace("\t", "  ")), Formatting.Indented);
+          var codeJson = JsonConvert.SerializeObject(new CodeContainer(code.Replace("\t", "  ")), Formatting.Indented);
           // Takes the JSON-escaped text after the "Code" key and strips the brace, whitespace and
           // the one closing quote, so the stored code stays on one line with escaped newlines. A
           // bare '@&' is turned into '@&amp;'.
-          var s3 = s2[(s2.IndexOf(s1) + s1.Length)..].Trim().TrimEnd('}').TrimEnd()[..^1].Replace("'@&'", "'@&amp;'");
+          var escapedCode = codeJson[(codeJson.IndexOf(codeKey) + codeKey.Length)..].Trim().TrimEnd('}').TrimEnd()[..^1].Replace("'@&'", "'@&amp;'");
           // The code is wrapped in literal backslash-n sequences, not real line breaks, so the
           // value keeps to one line.
-          typeof(ToolboxItemSettings).GetProperty(nameof(ToolboxItemSettings.Code))!.SetValue(toolboxItemSetings, $"\\n{s3}\\n");
+          typeof(ToolboxItemSettings).GetProperty(nameof(ToolboxItemSettings.Code))!.SetValue(toolboxItemSetings, $"\\n{escapedCode}\\n");
           #endregion
 
           toolboxItemSettingsListLocal.Add(toolboxItemSetings);
