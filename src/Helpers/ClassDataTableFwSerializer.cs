@@ -20,18 +20,16 @@ namespace Helpers
             in int waitForExitMillisecs = 15000)
         {
             var xmlSerializer = new XmlSerializer(table.GetType());
-            string result;
-
             using var sw = new StringWriter();
             xmlSerializer.Serialize(sw, table);
             var xmlString = sw.ToString();
 
             try
             {
-                Predicate<Process> ec = proc => proc.ProcessName == "BinarySerializerFw";
+                Predicate<Process> isSerializerProcess = proc => proc.ProcessName == "BinarySerializerFw";
                 // Every running process named BinarySerializerFw is killed first, including any
                 // started by other calls.
-                ClassHelper.KillProcesses(ref ec);
+                ClassHelper.KillProcesses(ref isSerializerProcess);
 
                 var exeFn = Path.Combine(ClassFileHelper.ExeFolder, "binarySerializerFw", "BinarySerializerFw.exe");
                 var processStartInfo = new ProcessStartInfo
@@ -88,14 +86,12 @@ namespace Helpers
                 {
                     throw new Exception($"The process ({processStartInfo.FileName}) returned exit code: {process.ExitCode}");
                 }
-                result = outputSb.ToString();
+                return outputSb.ToString();
             }
             catch (Exception)
             {
                 throw;
             }
-
-            return result;
         }
     }
 }

@@ -32,8 +32,8 @@ namespace Helpers
                     // started by other callers, so two concurrent calls can terminate each other.
                     ClassHelper.KillProcesses(proc => proc.ProcessName == "BinarySerializerFw");
 
-                    var fltPath = Path.Combine(ClassFileHelper.ExeFolder, "binarySerializerFw", "BinarySerializerFw.exe");
-                    var startInfo = new ProcessStartInfo(fltPath)
+                    var exePath = Path.Combine(ClassFileHelper.ExeFolder, "binarySerializerFw", "BinarySerializerFw.exe");
+                    var startInfo = new ProcessStartInfo(exePath)
                     {
                         WindowStyle = ProcessWindowStyle.Hidden,
                         CreateNoWindow = true,
@@ -78,8 +78,7 @@ namespace Helpers
 
                         // AppendLine adds a line break after every received line, including the
                         // final null Data event, so the result ends with extra line breaks.
-                        string binTable = outputSb.ToString();
-                        return binTable;
+                        return outputSb.ToString();
                     }
                 }
                 catch (Exception)
