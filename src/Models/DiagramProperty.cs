@@ -118,8 +118,7 @@ namespace DorneVik.Models
       // text for string. A null Object value is kept null and stored as empty text below.
       if (value == null && varType?.Name != Types.Object)
       {
-        var type = varType.Type;
-        value = Types.GetDefaultValue(in type);
+        value = Types.GetDefaultValue(varType.Type);
         if (value is DataTable dataTable)
         {
           // A default DataTable is named after the property.
@@ -141,23 +140,23 @@ namespace DorneVik.Models
         DateTime => (Types.DateTime, ((DateTime) value).ToString("yyyy.MM.dd H:mm:ss")),
         string when varType?.Type == typeof(TimeSpan) => (Types.Object, value?.ToString() ?? ""),
         string => 
-        (Types.Text, ClassBinarySerializer.Serialize((object)(value?.ToString() switch
+        (Types.Text, ClassBinarySerializer.Serialize(value?.ToString() switch
           {
-            null => $"\"\"",
+            null => "\"\"",
             { } q when q.IsWrapedByQuotes() => 
-              $"{q.UnwrapQuotes().Replace("\"", "\"\"").WrapWithQuotes()}",
-            { } q => $"{q}",
-          }))),
+              q.UnwrapQuotes().Replace("\"", "\"\"").WrapWithQuotes(),
+            { } q => q,
+          })),
         Hashtable => 
           (Types.Hashtable, ClassBinarySerializer.Serialize(value)),
         IList => 
           (Types.List, ClassBinarySerializer.Serialize(value)),
         DataTable dt => 
-          (Types.DataTable, ClassBinarySerializer.Serialize((object)dt)), 
+          (Types.DataTable, ClassBinarySerializer.Serialize(dt)), 
         SecureString secureString =>
-          (Types.Password, secureString.toString() is {} ss2 ? 
-          ss2.IsWrapedByQuotes() ? ss2.UnwrapQuotes().Replace("\"", "\"\"").WrapWithQuotes() :
-            ss2.Replace("\"", "\"\"").WrapWithQuotes() : $"\"\"" ),
+          (Types.Password, secureString.toString() is {} password ? 
+          password.IsWrapedByQuotes() ? password.UnwrapQuotes().Replace("\"", "\"\"").WrapWithQuotes() :
+            password.Replace("\"", "\"\"").WrapWithQuotes() : "\"\"" ),
         Dictionary<object, object> dic =>
           (Types.Dictionary, ClassBinarySerializer.Serialize(value)),
         _ when value == null && varType?.Name == Types.Object => (Types.Object, ""),
@@ -165,15 +164,14 @@ namespace DorneVik.Models
         _ => throw new ArgumentNullException(nameof(value))
       };
       // DefaultValue and Value both start from the same converted text.
-      var diagramProperty = new DiagramProperty(name, type_, isGlobal, value_, value_, direction);
-      return diagramProperty;
+      return new DiagramProperty(name, type_, isGlobal, value_, value_, direction);
     }
 
     public string ToXml(TagRenderMode renderMode = TagRenderMode.Default)
     {
       var instance = ClassTagBuilder.CreateFor(this); 
-      // Direction is written only when its numeric value is non-zero.
-      if((int)Direction != 0) instance.AddAttribute(nameof(Direction), Direction.ToString());
+      // Direction is written only when it is not Unknown.
+      if(Direction != ParamDirectionEm.Unknown) instance.AddAttribute(nameof(Direction), Direction.ToString());
       return instance.ToString(renderMode);
     }
   }
