@@ -53,11 +53,11 @@ public abstract record HasFoldersFilesLinks
         }
     }
     
-    public bool AddUniqueFile(SherpaFile sherpaLink)
+    public bool AddUniqueFile(SherpaFile sherpaFile)
     {
-        if (!Files.Any(f => f.RelativePath == sherpaLink.RelativePath))
+        if (!Files.Any(f => f.RelativePath == sherpaFile.RelativePath))
         {
-            _Files.AddSorted(ref sherpaLink, SherpaFile.Comparer);
+            _Files.AddSorted(ref sherpaFile, SherpaFile.Comparer);
             return true;
         }
         else
