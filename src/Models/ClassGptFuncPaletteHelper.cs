@@ -42,8 +42,7 @@ public static class ClassGptFuncPaletteHelper
                     {
                         True(() => derivedItem.DerivedFrom != null);
                         ToolboxItemSettings orginalItem = blocksPalette[derivedItem.DerivedFrom!];
-                        var item = createGptFun(orginalItem,derivedItem);
-                        funcList.Add(item);
+                        funcList.Add(createGptFun(orginalItem,derivedItem));
                     }
                 }
             }
@@ -53,8 +52,7 @@ public static class ClassGptFuncPaletteHelper
                 {
                     if (ItemsFilter(itemSetting))
                     {
-                        var item = createGptFun(itemSetting,null);
-                        funcList.Add(item);
+                        funcList.Add(createGptFun(itemSetting,null));
                     }
                 }
             }

@@ -26,10 +26,10 @@ public class GptFunc
                 ? derivedItem.Properties[kvp.Key]
                 : kvp.Value;
 
-            GptFuncArgument? gptFun = GptFuncArgument.CreateFrom(in prop, includeOptional);
-            if (gptFun is not null)
+            GptFuncArgument? argument = GptFuncArgument.CreateFrom(in prop, includeOptional);
+            if (argument is not null)
             {
-                result.Add(gptFun);
+                result.Add(argument);
             }
         }
 
@@ -44,10 +44,8 @@ public class GptFunc
         // Precedence: derived ProtoName, then the item's ProtoName, then ChatGPTFuncName.
         string name = derivedItem?.ProtoName ?? item.ProtoName ?? item.ChatGPTFuncName;
         IEnumerable<GptFuncArgument> arguments = getArguments(in item, derivedItem, includeOptional);
-        string internalName = item.InternalName;
-        string palettePrefix = item.ChatGPTPalettePrefix;
         bool isDerived = derivedItem is not null;
-        return new(in name, in arguments, internalName, palettePrefix, in isDerived);
+        return new(in name, in arguments, item.InternalName, item.ChatGPTPalettePrefix, in isDerived);
     }
 
     protected GptFunc(

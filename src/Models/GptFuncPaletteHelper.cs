@@ -28,15 +28,13 @@ public static class GptFuncPaletteHelper {
                     Expression<Func<bool>> exprAssert = () => derivedItem.DerivedFrom != null;
                     ClassShould.True(ref exprAssert);
                     ToolboxItemSettings item = blocksPalette[derivedItem.DerivedFrom!];
-                    TChatGPTFunction gptFun = createGptFun(item, derivedItem);
-                    functions.Add(gptFun);
+                    functions.Add(createGptFun(item, derivedItem));
                 }
             }
             else {
                 foreach (var item in group) {
                     if (!itemsFilter(item)) { continue; }
-                    TChatGPTFunction gptFun = createGptFun(item, null);
-                    functions.Add(gptFun);
+                    functions.Add(createGptFun(item, null));
                 }
             }
         }
