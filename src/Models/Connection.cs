@@ -24,8 +24,7 @@ namespace DorneVik.Models
   {
     public string ToXml(TagRenderMode renderMode = TagRenderMode.Default)
     {
-      var instance = ClassTagBuilder.CreateFor(this);
-      return instance.ToString(renderMode);
+      return ClassTagBuilder.CreateFor(this).ToString(renderMode);
     }
   }
 }

@@ -135,7 +135,7 @@ public class DesignerItem : IXmlable
             sourceItemId, sinkItemId,
             outConnectorName, inConnectorName,
             "None",
-            "Arrow", 0) { zIndex = 1 };
+            "Arrow", 1);
 
 
 

@@ -142,11 +142,10 @@ namespace DorneVik.Models
             // HtmlEncode also escapes quotes, so quotes are turned back into plain characters.
             // Each line break becomes an escaped "&#xD;&#xA;", which survives one more decoding
             // pass as character references.
-            string codeEnc = codeLessEnc
+            return codeLessEnc
                     .Replace("&quot;", "\"")
                     .Replace(Environment.NewLine, "&amp;#xD;&amp;#xA;")
                .Replace("__code__", code!);
-            return codeEnc;
         }
 
     /// <summary>
